@@ -63,9 +63,7 @@ class CameraSnapshot {
         // is still stopped below.
         if (captureComplete.WaitOne(5000)) {
             string tempDir = Path.GetTempPath();
-            // The name has one-second resolution, so two snapshots in the same second share a path
-            // and the second overwrites the first.
-            string filePath = Path.Combine(tempDir, $"snapshot_{DateTime.Now:yyyyMMdd_HHmmss}.jpg");
+            string filePath = Path.Combine(tempDir, $"snapshot_{DateTime.Now:yyyyMMdd_HHmmss_fff}.jpg");
             // Mirrors horizontally so left and right are swapped in the saved image.
             capturedImage.RotateFlip(RotateFlipType.RotateNoneFlipX);
             capturedImage.Save(filePath, ImageFormat.Jpeg);
